@@ -1,0 +1,48 @@
+using ABB.Robotics.RobotStudio;
+using ABB.Robotics.RobotStudio.Stations;
+using VisualSafeMove2Common.GUI;
+using System;
+using System.Collections.Concurrent;
+
+namespace VisualSafeMove2StopDistanceSimulator
+{
+    /// <summary>
+    /// Triggers when joint 1 reaches a fixed angle. Reset has no state to clear.
+    /// </summary>
+    class StopMethodJointValues : IStopMethod
+    {
+		
+
+	
+		public string MethodName => "Joint Values";
+
+		public void Reset()
+		{
+			//Nothing to do here
+		}
+
+		public bool EvaluateTick(RobotInfo robotInfo)
+		{
+			double axis1Value = robotInfo.Mechanism.GetJointValues()[0];
+			// Atan(1) * 4 is pi, so the threshold is 25.5 degrees in radians, about 0.445.
+			if (axis1Value >= 25.5 * System.Math.Atan(1) * 4 / 180)
+			{
+				return true;
+			}
+			return false;
+		}
+
+		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double perpendicularDistnace)
+		{
+			double stopAxis1Value = robotInfo.Mechanism.GetJointValues()[0];
+
+			distance = 0;
+			perpendicularDistnace = 0;
+		}
+
+		public void QuickStopStart(RobotInfo robotInfo)
+		{
+			double startAxis1Value = robotInfo.Mechanism.GetJointValues()[0];
+		}
+	}
+}
