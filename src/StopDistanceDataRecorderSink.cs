@@ -59,15 +59,17 @@ namespace VisualSafeMove2StopDistanceSimulator
 				if (speed >= StopSpeed)
 				{
 					numTicksSpeedOverLimit++;
-                    // The count is not reset when speed drops, so the stop fires on the 16th
-                    // sample at or above StopSpeed since OnStart, whether or not those samples
-                    // were consecutive.
+                    // The stop fires after more than 15 samples in a row at or above StopSpeed.
                     if (numTicksSpeedOverLimit > 15)
                     {
                         speedJustBeforeStop = speed;
                         isStopTriggered = true;
                         QuickStopAsync().ConfigureAwait(false);
                     }
+				}
+				else
+				{
+					numTicksSpeedOverLimit = 0;
 				}
 			}
 			else if (signal.Id == joint1Signal.Id)

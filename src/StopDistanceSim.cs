@@ -85,7 +85,8 @@ namespace VisualSafeMove2StopDistanceSimulator
 			measurementResultsRWLock = new System.Threading.ReaderWriterLockSlim();
 
 			measurementResults = new List<MeasurementResult>();
-			simulationEndedResetEvent = new System.Threading.ManualResetEvent(false);
+			simulationEndedResetEvent = new System.Threading.ManualResetEvent(Simulator.State != SimulationState.Running);
+			Simulator.Tick += Simulator_Tick;
 			Simulator.StateChanged += delegate
 			{
 				if (Simulator.State == SimulationState.Running)
@@ -159,12 +160,11 @@ namespace VisualSafeMove2StopDistanceSimulator
 			VisualSafeMove2Common.GUI.RobotInfo resultRobotInfo = null;
 			MeasurementResult result = null;
 			fieldRWLock.PerformActionWithReadLock(() => resultRobotInfo = robotInfo);
-			// The controller stop is issued before QuickStopStart, so the start snapshot is taken
-			// after the stop command.
-			await StopController.Instance.QuickStop(resultRobotInfo.Connection, VisualSafeMove2Common.URCAP.RemoteSurveillanceControlService.DynamicStoppingDistanceType.DynamicStopDistance);
-
+			// The start snapshot is taken, and the stop marked triggered, before the controller stop
+			// is issued.
 			fieldRWLock.PerformActionWithWriteLock(() => stopTriggered = true);
 			method.QuickStopStart(resultRobotInfo);
+			await StopController.Instance.QuickStop(resultRobotInfo.Connection, VisualSafeMove2Common.URCAP.RemoteSurveillanceControlService.DynamicStoppingDistanceType.DynamicStopDistance);
 
 			double distance, perpendicularDistnace;
 			await Task.Run(() =>
@@ -178,6 +178,7 @@ namespace VisualSafeMove2StopDistanceSimulator
 			// 1000. The speed slot receives the method's second out value.
 			result = new MeasurementResult(method.MethodName, distance, perpendicularDistnace, sw.ElapsedMilliseconds, DateTime.Now, resultRobotInfo.MechanicalUnit.SystemName,"");
 			measurementResultsRWLock.PerformActionWithWriteLock(() => measurementResults.Add(result));
+			NewMeassurement(this, new VisualSafeMove2Common.Events.ValueEventArgs<MeasurementResult>(result));
 			// Returns only once the simulation has stopped, blocking until then.
 			simulationEndedResetEvent.WaitOne();
 			return result;

@@ -11,7 +11,7 @@ namespace VisualSafeMove2StopDistanceSimulator
     /// </summary>
     class StopMethodJointValues : IStopMethod
     {
-		
+		private double startAxis1Value;
 
 	
 		public string MethodName => "Joint Values";
@@ -36,13 +36,14 @@ namespace VisualSafeMove2StopDistanceSimulator
 		{
 			double stopAxis1Value = robotInfo.Mechanism.GetJointValues()[0];
 
-			distance = 0;
+			// Joint 1 travel since QuickStopStart, converted from radians to degrees.
+			distance = Math.Abs(stopAxis1Value - startAxis1Value) * 180 / Math.PI;
 			perpendicularDistnace = 0;
 		}
 
 		public void QuickStopStart(RobotInfo robotInfo)
 		{
-			double startAxis1Value = robotInfo.Mechanism.GetJointValues()[0];
+			startAxis1Value = robotInfo.Mechanism.GetJointValues()[0];
 		}
 	}
 }

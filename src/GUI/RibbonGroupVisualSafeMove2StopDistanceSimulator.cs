@@ -167,8 +167,6 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                 // Every run starts from the joint values captured here, before the first speed is
                 // applied.
                 double[] homePos = mechUnit.Mechanism.GetJointValues();
-                // Floating-point addition of 0.1 can land just above 3.6 after many steps, so the
-                // last step may be skipped.
                 while (velocity <= endVelocity && !stopTcpSpeedTask) {
                     StopDistanceSim.Instance.DataRecorderSink.StopSpeed = velocity;
                     // RAPID writes and mastership calls go through the UI dispatcher; Wait blocks
@@ -195,7 +193,8 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                     // Blocks until the simulator reports Stopped. If it never stops, the sweep
                     // waits forever.
                     resetEvent.WaitOne();
-                    velocity += C;
+                    // Rounded to the step, so that adding 0.1 stays exact and 3.6 is run too.
+                    velocity = Math.Round(velocity + C, 1);
                     Task.Delay(2000).Wait();
                 }
                 ApplicationLogger.LogInfo("Stop distance simulation sequence done!");

@@ -27,6 +27,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
 		{
             Mechanisms = new ObservableCollection<Mechanism>();
 			InitializeComponent();
+			Update();
 		}
 
 	    /// <summary>

@@ -30,8 +30,8 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI.ViewModels {
             robot = new RobotMechanism();
             MeasurementResults = new MeasurementResultCollection();
             ManualStop = new ManualStopViewModel(MeasurementResults, robot);
-            // StopOnPath is never assigned here and stays null.
             SurfaceStop = new SurfaceStopViewModel(MeasurementResults, robot);
+            StopOnPath = new StopOnPathViewModel(MeasurementResults, robot);
         }
     }
 }

@@ -17,7 +17,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI.ViewModels
         /// </summary>
         private MeasurementResultCollection measurementResults;
         /// <summary>
-        /// Created once here, so cancellation applies to the runs started by this view model.
+        /// Each run replaces it, so a new run cancels the one still waiting.
         /// </summary>
         private CancellationTokenSource cancellationTokenSource;
         private RobotMechanism robot;

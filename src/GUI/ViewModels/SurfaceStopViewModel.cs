@@ -32,7 +32,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI.ViewModels
             this.measurementResults = measurementResults;
             this.Surfaces = new ObservableCollection<Part>();
             this.StartSimulationCommand = new Command(StartSimulationCommandExecute, StartSimulationCommandCanExecute);
-            // Created once here, so cancellation applies to the runs started by this view model.
+            // Each run replaces it, so a new run cancels the one still waiting.
             this.cancellationTokenSource = new CancellationTokenSource();
             this.Update();
         }
