@@ -59,8 +59,8 @@ namespace VisualSafeMove2StopDistanceSimulator
 				if (speed >= StopSpeed)
 				{
 					numTicksSpeedOverLimit++;
-                    // The stop fires after more than 15 samples in a row at or above StopSpeed.
-                    if (numTicksSpeedOverLimit > 15)
+                    // The stop fires once, after more than 15 samples in a row at or above StopSpeed.
+                    if (numTicksSpeedOverLimit > 15 && !isStopTriggered)
                     {
                         speedJustBeforeStop = speed;
                         isStopTriggered = true;

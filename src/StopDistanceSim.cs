@@ -1,5 +1,6 @@
 using ABB.Robotics.Math;
 using ABB.Robotics.RobotStudio;
+using ABB.Robotics.RobotStudio.Diagnostics;
 using ABB.Robotics.RobotStudio.Stations;
 using VisualSafeMove2Common.GUI;
 using RobotStudio.Services.RobApi;
@@ -141,7 +142,9 @@ namespace VisualSafeMove2StopDistanceSimulator
 
 			if (stop)
 			{
-				Task.Factory.StartNew(() => { QuickStopAsync(stopMethod); }, TaskCreationOptions.LongRunning);
+				// Marked here, so that ticks before the stop task runs start no second stop.
+				fieldRWLock.PerformActionWithWriteLock(() => stopTriggered = true);
+				Task.Factory.StartNew(() => QuickStopAsync(stopMethod).ContinueWith(t => ApplicationLogger.LogException(t.Exception.InnerException, false), TaskContinuationOptions.OnlyOnFaulted), TaskCreationOptions.LongRunning);
 			}
 		}
 		public async Task<MeasurementResult> QuickStopAsync(IStopMethod method)
@@ -160,6 +163,11 @@ namespace VisualSafeMove2StopDistanceSimulator
 			VisualSafeMove2Common.GUI.RobotInfo resultRobotInfo = null;
 			MeasurementResult result = null;
 			fieldRWLock.PerformActionWithReadLock(() => resultRobotInfo = robotInfo);
+			// The robot is known only once a simulation has started.
+			if (resultRobotInfo == null)
+			{
+				throw new InvalidOperationException("You must run the simulation before activating the Stop Method:" + method.MethodName);
+			}
 			// The start snapshot is taken, and the stop marked triggered, before the controller stop
 			// is issued.
 			fieldRWLock.PerformActionWithWriteLock(() => stopTriggered = true);

@@ -29,10 +29,11 @@ namespace VisualSafeMove2StopDistanceSimulator.Tests
 
             FastSteps(1, ref step);
             Assert.Equal(RobStopMode.Quick, Assert.Single(TestStation.Rapid.StopRequests));
-            // The robot still turns after the stop; the TCP stays.
-            TestStation.MoveAndStep(8.5, step * 0.02, 10);
-            TestStation.MoveAndStep(9, step * 0.02, 10);
+            // The robot still turns after the stop, and the TCP slows down at 1.5 m/s: no second stop.
+            TestStation.MoveAndStep(8.5, step * 0.02 + 0.015, 10);
+            TestStation.MoveAndStep(9, step * 0.02 + 0.03, 10);
             Simulator.Stop();
+            Assert.Single(TestStation.Rapid.StopRequests);
 
             var result = sim.MeasurementResults.Last();
             Assert.Equal("Speed stop: 1", result.Method);

@@ -47,6 +47,8 @@ namespace VisualSafeMove2StopDistanceSimulator.Tests
                 Assert.Equal(0, TestStation.StopRequests());
 
                 TestStation.MoveAndStep(26, 0, 24);
+                // A tick before the stop has been asked for starts no second stop.
+                TestStation.MoveAndStep(26, 0, 24);
                 TestStation.WaitFor(() => TestStation.StopRequests() == 1);
                 TestStation.MoveAndStep(30, 0, 24);
                 Simulator.Stop();
@@ -73,6 +75,9 @@ namespace VisualSafeMove2StopDistanceSimulator.Tests
             var error = await Assert.ThrowsAsync<InvalidOperationException>(() => sim.QuickStopAsync(new StopMethodSurface(surface)));
 
             Assert.Equal("You must run the simulation before activating the Stop Method:Surface", error.Message);
+            // No simulation has given the robot yet, so a manual stop is refused as well.
+            error = await Assert.ThrowsAsync<InvalidOperationException>(() => sim.QuickStopAsync(new StopMethodManual()));
+            Assert.Equal("You must run the simulation before activating the Stop Method:Manual", error.Message);
             Assert.Equal(0, TestStation.StopRequests());
         }
 

@@ -67,16 +67,19 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI
         {
             Robots = new ObservableCollection<string>();
 
-            // These subscribe to static ControllerManager events and capture this control.
-            // Bindings on Controllers re-read the list when one fires.
-            ControllerManager.ControllerAdded += delegate (object o, ControllerReferenceChangedEventArgs a)
+            // These subscribe to static ControllerManager events only while the control is loaded,
+            // so a closed control is not kept alive by them. Bindings on Controllers re-read the
+            // list when one fires.
+            Loaded += delegate
             {
-                PropertyChanged(this, new PropertyChangedEventArgs("Controllers"));
+                ControllerManager.ControllerAdded += ControllerManager_ControllersChanged;
+                ControllerManager.ControllerRemoved += ControllerManager_ControllersChanged;
             };
 
-            ControllerManager.ControllerRemoved += delegate (object o, ControllerReferenceChangedEventArgs a)
+            Unloaded += delegate
             {
-                PropertyChanged(this, new PropertyChangedEventArgs("Controllers"));
+                ControllerManager.ControllerAdded -= ControllerManager_ControllersChanged;
+                ControllerManager.ControllerRemoved -= ControllerManager_ControllersChanged;
             };
 
             var station = ABB.Robotics.RobotStudio.Project.ActiveProject as Station;
@@ -105,6 +108,11 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI
 
             SelectRobotVisibility = System.Windows.Visibility.Visible;
             InitializeComponent();
+        }
+
+        private void ControllerManager_ControllersChanged(object o, ControllerReferenceChangedEventArgs a)
+        {
+            PropertyChanged(this, new PropertyChangedEventArgs("Controllers"));
         }
 
         private static void OnControllerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -142,7 +142,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
         /// that ends the loop after the current step.
         /// </summary>
         private void BtnSafeMoveStopDistanceStopTCPSpeed_ExecuteCommand(object sender, ExecuteCommandEventArgs e) {
-            if (tcpSpeedTask != null) {
+            if (tcpSpeedTask != null && !tcpSpeedTask.IsCompleted) {
                 stopTcpSpeedTask = true;
                 return;
             }
@@ -154,13 +154,13 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
             tcpSpeedTask = Task.Factory.StartNew(() => {
                 var velocity = C;
                 var resetEvent = new System.Threading.ManualResetEvent(false);
-                // This handler is attached on every run and never detached, so handlers from
-                // earlier sweeps stay on the event.
-                Simulator.StateChanged += (o, a) => {
+                // This handler is attached for this sweep and detached when the sweep is done.
+                void stateChanged(object o, EventArgs a) {
                     if (Simulator.State == SimulationState.Stopped) {
                         resetEvent.Set();
                     }
-                };
+                }
+                Simulator.StateChanged += stateChanged;
                 var controller = Station.ActiveStation.Irc5Controllers[0];
                 var connection = controller.ControllerConnection.RobConnection as RobotStudio.Services.RobApi.RobControllerConnection;
                 var mechUnit = controller.MechanicalUnits.First(m => m.MechanicalUnitType == MechanicalUnitType.Robot);
@@ -170,7 +170,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                 while (velocity <= endVelocity && !stopTcpSpeedTask) {
                     StopDistanceSim.Instance.DataRecorderSink.StopSpeed = velocity;
                     // RAPID writes and mastership calls go through the UI dispatcher; Wait blocks
-                    // this worker thread until the write has been queued and run.
+                    // this worker thread until the write and the release have finished.
                     System.Windows.Application.Current.Dispatcher.InvokeAsync(async () => {
                         var speed = "RAPID/T_ROB1/Module1/speed";
                         try {
@@ -183,7 +183,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                         } catch (Exception ex) {
                             ApplicationLogger.LogException(ex);
                         }
-                    }).Wait();
+                    }).Task.Unwrap().Wait();
                     System.Windows.Application.Current.Dispatcher.InvokeAsync(() => mechUnit.Mechanism.SetJointValues(homePos,true)).Wait();
                     Task.Delay(1000).Wait();
                     // The event is reset before the simulation starts, so a Stopped state left
@@ -197,8 +197,13 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                     velocity = Math.Round(velocity + C, 1);
                     Task.Delay(2000).Wait();
                 }
+                Simulator.StateChanged -= stateChanged;
                 ApplicationLogger.LogInfo("Stop distance simulation sequence done!");
-            }).ContinueWith<Task>(_ => {
+            }).ContinueWith<Task>(sweep => {
+                // A sweep that failed, e.g. with no station open, is logged rather than lost.
+                if (sweep.IsFaulted) {
+                    ApplicationLogger.LogException(sweep.Exception.InnerException);
+                }
                 tcpSpeedTask = null;
                 return null;
             });

@@ -59,7 +59,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI.ViewModels
             b.AppendLine();
             // Tab-separated so the text pastes into a spreadsheet as columns; each row below must
             // keep this column order.
-            const string headings = "Method\tDistance (m)\tTCP Speed (m/s)\tStop Time (s)\tRobot Name\tTool Name\tDate";
+            const string headings = "Method\tDistance (deg, Surface: m)\tTCP Speed (m/s)\tStop Time (ms)\tRobot Name\tTool Name\tDate";
             b.AppendLine(headings);
             foreach (var res in this.Results)
             {
