@@ -34,9 +34,9 @@ namespace VisualSafeMove2StopDistanceSimulator
 
 			var signals = new List<DataRecorderSignal>();
 			Guid guid = Guid.Parse(Station.ActiveStation.Irc5Controllers.First().SystemId);
-			string str = Station.ActiveStation.Irc5Controllers.First().MechanicalUnits.First().Name;
-			signals.Add(Station.ActiveStation.BuiltInDataRecorderSignals.ControllerSignals.GetMotionSignal(guid, str, BuiltInDataRecorderMotionSignal.ToolTcpSpeed));                           
-			signals.Add(Station.ActiveStation.BuiltInDataRecorderSignals.ControllerSignals.GetJointSignalByMechanicalUnit(guid, str, 1));
+			string mechanicalUnitName = Station.ActiveStation.Irc5Controllers.First().MechanicalUnits.First().Name;
+			signals.Add(Station.ActiveStation.BuiltInDataRecorderSignals.ControllerSignals.GetMotionSignal(guid, mechanicalUnitName, BuiltInDataRecorderMotionSignal.ToolTcpSpeed));                           
+			signals.Add(Station.ActiveStation.BuiltInDataRecorderSignals.ControllerSignals.GetJointSignalByMechanicalUnit(guid, mechanicalUnitName, 1));
 
 			return signals;
 		}

@@ -174,17 +174,17 @@ namespace VisualSafeMove2StopDistanceSimulator
 			method.QuickStopStart(resultRobotInfo);
 			await StopController.Instance.QuickStop(resultRobotInfo.Connection, VisualSafeMove2Common.URCAP.RemoteSurveillanceControlService.DynamicStoppingDistanceType.DynamicStopDistance);
 
-			double distance, perpendicularDistnace;
+			double distance, tcpSpeed;
 			await Task.Run(() =>
 			{
 				// A fixed one-second wait lets the robot come to rest before the end position is
 				// read.
 				System.Threading.Thread.Sleep(1000);
 			});
-			method.QuickStopEnd(resultRobotInfo, out distance, out perpendicularDistnace);
+			method.QuickStopEnd(resultRobotInfo, out distance, out tcpSpeed);
 			// StopTime is the milliseconds from the call until after the wait, so it is at least
 			// 1000. The speed slot receives the method's second out value.
-			result = new MeasurementResult(method.MethodName, distance, perpendicularDistnace, sw.ElapsedMilliseconds, DateTime.Now, resultRobotInfo.MechanicalUnit.SystemName,"");
+			result = new MeasurementResult(method.MethodName, distance, tcpSpeed, sw.ElapsedMilliseconds, DateTime.Now, resultRobotInfo.MechanicalUnit.SystemName,"");
 			measurementResultsRWLock.PerformActionWithWriteLock(() => measurementResults.Add(result));
 			NewMeassurement(this, new VisualSafeMove2Common.Events.ValueEventArgs<MeasurementResult>(result));
 			// Returns only once the simulation has stopped, blocking until then.

@@ -32,13 +32,13 @@ namespace VisualSafeMove2StopDistanceSimulator
 			return false;
 		}
 
-		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double perpendicularDistnace)
+		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double tcpSpeed)
 		{
 			double stopAxis1Value = robotInfo.Mechanism.GetJointValues()[0];
 
 			// Joint 1 travel since QuickStopStart, converted from radians to degrees.
 			distance = Math.Abs(stopAxis1Value - startAxis1Value) * 180 / Math.PI;
-			perpendicularDistnace = 0;
+			tcpSpeed = 0;
 		}
 
 		public void QuickStopStart(RobotInfo robotInfo)

@@ -25,7 +25,7 @@ namespace VisualSafeMove2StopDistanceSimulator
 			return false;
 		}
 
-		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double tcpVelocity)
+		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double tcpSpeed)
 		{
 
 			Vector3 tcpPos = robotInfo.MechanicalUnit.Mechanism.Task.ActiveTool.Frame.GlobalMatrix.Translation;
@@ -38,7 +38,7 @@ namespace VisualSafeMove2StopDistanceSimulator
 			// window, e.g. 0.2 of travel over 1.5 s gives about 0.133 per second.
 			double sampledTime = ( Simulator.CurrentTime - lastTime) / 1000d;
 
-			tcpVelocity = (tcpPos - quickStopStartPos).Length() / sampledTime;
+			tcpSpeed = (tcpPos - quickStopStartPos).Length() / sampledTime;
 		}
 
 		public void QuickStopStart(RobotInfo robotInfo)

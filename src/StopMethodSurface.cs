@@ -55,13 +55,13 @@ namespace VisualSafeMove2StopDistanceSimulator
 			return stop;
 		}
 
-		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double perpendicularDistnace)
+		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double tcpSpeed)
 		{
 
 			Vector3 tcpPos = robotInfo.MechanicalUnit.Mechanism.Task.ActiveTool.Frame.GlobalMatrix.Translation;
 			// This is straight-line TCP displacement, not path length.
 			distance = (quickStopStartPos - tcpPos).Length();
-			perpendicularDistnace = 0;
+			tcpSpeed = 0;
 		}
 
 		public void QuickStopStart(RobotInfo robotInfo)

@@ -18,10 +18,10 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI
 
         private LogWindow()
         {
-            CreateWindnow();
+            CreateWindow();
         }
 
-        private void CreateWindnow()
+        private void CreateWindow()
         {
             Control control = new MeasurementResultsWinForm();
             Window = new ToolWindow("VisualSafeMove2StopDistanceSimulatorLogWindow", control);
@@ -37,7 +37,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI
             // created and docked.
             if (!UIEnvironment.Windows.Contains(Window))
             {
-                CreateWindnow();
+                CreateWindow();
             }
 
             Window.ActiveTab = true;

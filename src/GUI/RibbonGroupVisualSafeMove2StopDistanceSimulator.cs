@@ -148,11 +148,11 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
             }
             // The sweep goes from 0.1 to 3.6 m/s in 0.1 m/s steps, so up to 36 runs if nothing
             // stops it.
-            const double C = 0.1; //  100 mm/sec = 0.1 m/sec
+            const double velocityStep = 0.1; //  100 mm/sec = 0.1 m/sec
             const double endVelocity = 3.6;
             stopTcpSpeedTask = false;
             tcpSpeedTask = Task.Factory.StartNew(() => {
-                var velocity = C;
+                var velocity = velocityStep;
                 var resetEvent = new System.Threading.ManualResetEvent(false);
                 // This handler is attached for this sweep and detached when the sweep is done.
                 void stateChanged(object o, EventArgs a) {
@@ -194,7 +194,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                     // waits forever.
                     resetEvent.WaitOne();
                     // Rounded to the step, so that adding 0.1 stays exact and 3.6 is run too.
-                    velocity = Math.Round(velocity + C, 1);
+                    velocity = Math.Round(velocity + velocityStep, 1);
                     Task.Delay(2000).Wait();
                 }
                 Simulator.StateChanged -= stateChanged;
