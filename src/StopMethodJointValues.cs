@@ -24,8 +24,8 @@ namespace VisualSafeMove2StopDistanceSimulator
 		public bool EvaluateTick(RobotInfo robotInfo)
 		{
 			double axis1Value = robotInfo.Mechanism.GetJointValues()[0];
-			// Atan(1) * 4 is pi, so the threshold is 25.5 degrees in radians, about 0.445.
-			if (axis1Value >= 25.5 * System.Math.Atan(1) * 4 / 180)
+			// The threshold is 25.5 degrees in radians, about 0.445.
+			if (axis1Value >= 25.5 * Math.PI / 180)
 			{
 				return true;
 			}

@@ -43,7 +43,7 @@ namespace VisualSafeMove2StopDistanceSimulator
 
 		public void QuickStopStart(RobotInfo robotInfo)
 		{
-			quickStopStartJointValue = (double)robotInfo.Mechanism.GetJointValues()[0];
+			quickStopStartJointValue = robotInfo.Mechanism.GetJointValues()[0];
 			lastTime = Simulator.CurrentTime;
 			quickStopStartPos = robotInfo.MechanicalUnit.Mechanism.Task.ActiveTool.Frame.GlobalMatrix.Translation;
 		}

@@ -48,13 +48,12 @@ namespace VisualSafeMove2StopDistanceSimulator
 		public void QuickStopEnd(RobotInfo robotInfo, out double distance, out double tcpSpeed)
 		{
 			
-			double startAxis1Value = quickStopJointValue;
 			double stopAxis1Value = robotInfo.MechanicalUnit.Mechanism.GetJointValues()[0];
 
 
 
 			// Joint 1 travel since QuickStopStart, in degrees.
-			distance = Math.Abs((startAxis1Value - stopAxis1Value) * 180/ System.Math.PI);
+			distance = Math.Abs((quickStopJointValue - stopAxis1Value) * 180/ System.Math.PI);
 
 			tcpSpeed = tcpSpeedAtStop;
 

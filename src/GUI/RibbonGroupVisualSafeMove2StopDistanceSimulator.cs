@@ -237,8 +237,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
         {
             // Replaces whatever stop method is active, including a surface stop. stopSurface is
             // left unchanged.
-            var stopMethodJointValues = new StopMethodJointValues();
-            StopDistanceSim.Instance.StopMethod = stopMethodJointValues;
+            StopDistanceSim.Instance.StopMethod = new StopMethodJointValues();
         }
 
         private void btnSafeMoveStopDistanceJointValues_UpdateCommandUI(object sender, UpdateCommandUIEventArgs e)
@@ -272,8 +271,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
                 StopDistanceSim.Instance.StopMethod = null;
             } else {
                 popupSafeMoveStopDistanceStopSurface.LargeImage = surfaceStopEnabledImage;
-                var stopMethod = new StopMethodSurface(stopSurface);
-                StopDistanceSim.Instance.StopMethod = stopMethod;
+                StopDistanceSim.Instance.StopMethod = new StopMethodSurface(stopSurface);
             }
         }
 

@@ -42,7 +42,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI {
             foreach (GraphicComponent comp in Station.ActiveStation.FindGraphicComponentsByType(typeof(Mechanism))) {
                 var mech = (Mechanism) comp;
                 if (mech.MechanismType == MechanismType.Robot) {
-                    Mechanisms.Add((Mechanism)comp);
+                    Mechanisms.Add(mech);
                 }
             }
         }

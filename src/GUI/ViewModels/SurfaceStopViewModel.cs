@@ -50,8 +50,7 @@ namespace VisualSafeMove2StopDistanceSimulator.GUI.ViewModels
             this.Surfaces.Clear();
             foreach (GraphicComponent gc in Station.ActiveStation.FindGraphicComponentsByType(typeof(Part)))
             {
-                var surface = (Part)gc;
-                this.Surfaces.Add(surface);
+                this.Surfaces.Add((Part)gc);
             };
         }
 
